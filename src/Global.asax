@@ -1,0 +1,1 @@
+<%@ Application Inherits="MedicalManage.Controller.QRPay.WebApiApplication" Language="C#" %>
