@@ -38,15 +38,14 @@ namespace MedicalManage.Controller.QRPay.Controllers
         /// </summary>
         protected void ProcessTradeNotify(ProcessTradeNotifyInput inParam, EnumQRPay payType)
         {
-            // The guard entry is looked up by OutTradeNo but inserted by med_trans_id, and this
-            // handler never removes it, so the shown code does not stop a repeat for the same
-            // OutTradeNo.
+            // The guard entry is looked up and inserted by OutTradeNo; this handler never removes
+            // it, so it stops a repeat for the same OutTradeNo until it expires.
             object obj = RunTimeCacheHelp.getCache(sessionWechatKey + inParam.OutTradeNo);
 
             if (obj == null)
             {
                 NeuLogger.Info("执行微信医保 开启缓存 start：MOBILE_PAY_WECHAT_KEY" + inParam.OutTradeNo);
-                RunTimeCacheHelp.insertCache(sessionWechatKey + inParam.med_trans_id, sessionWechatValue);
+                RunTimeCacheHelp.insertCache(sessionWechatKey + inParam.OutTradeNo, sessionWechatValue);
 
                 QRPayQueryInput input = new QRPayQueryInput
                 {
