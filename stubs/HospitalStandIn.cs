@@ -223,9 +223,9 @@ namespace MedicalManage.Stubs
         {
             lock (sync)
             {
-                if (orders.ContainsKey(input.OutTradeNo))
+                if (input.OutTradeNo == null || orders.ContainsKey(input.OutTradeNo))
                 {
-                    return Fail<QRPayPreCreatOutput>("订单号重复");
+                    return Fail<QRPayPreCreatOutput>("订单号为空或重复");
                 }
                 orders[input.OutTradeNo] = new Order { Input = input, Status = WaitBuyerPay };
                 string code = (input.PayType == EnumQRPay.Weixin ? "weixin://wxpay/bizpayurl?pr=" : "https://qr.alipay.com/") + Next("qr");
