@@ -121,12 +121,12 @@ namespace MedicalManage.Controller.QRPay.Tests
         private readonly byte[] body;
 
         /// <summary>
-        /// Mono 的 System.Web 运行时一经初始化（第一个 HttpContext），appSettings 就改按站点的方式读取，
-        /// 在测试中读不到；所以先让读取站点设置的类型读入设置
+        /// 第一个 HttpContext 之前：开始在内存中记日志，并让读取站点设置的类型读入设置
+        /// （Mono 的 System.Web 运行时一经初始化，appSettings 就改按站点的方式读取，在测试中读不到）
         /// </summary>
         static NotifyWorkerRequest()
         {
-            foreach (Type type in new[] { typeof(BaseController), typeof(SM4Util), typeof(SignatureHelper) })
+            foreach (Type type in new[] { typeof(Log), typeof(BaseController), typeof(SM4Util), typeof(SignatureHelper) })
             {
                 RuntimeHelpers.RunClassConstructor(type.TypeHandle);
             }
