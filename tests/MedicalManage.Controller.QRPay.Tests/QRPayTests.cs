@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using MedicalManage.Common.Encryption;
-using MedicalManage.Common.Serialize;
 using MedicalManage.Interface.Query.Online;
 using MedicalManage.Interface.Query.Terminal.Common;
 using Xunit;
@@ -52,8 +50,7 @@ namespace MedicalManage.Controller.QRPay.Tests
                 timestamp = "1765700000",
                 sign = "7aa3b769f9e12865bcd2d9a0e1ca99ed01e642953e7601187754c5fe2eb5a8d7"
             });
-            var output = NewTownJsonHelper.Convert<QRPayPreCreatOutput>(new SM4Util().Decrypt_ECB(answer.encryptData), null);
-            Assert.Equal(SignatureHelper.GetSignatureInfo(output, answer.timestamp), answer.sign);
+            var output = Site.ReadOnline<QRPayPreCreatOutput>(answer);
             Assert.Equal("0", output.Result);
             Assert.Equal("ONLINE-0001", output.OutTradeNo);
             Assert.StartsWith("weixin://", output.QrCode);

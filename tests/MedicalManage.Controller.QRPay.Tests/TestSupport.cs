@@ -68,12 +68,19 @@ namespace MedicalManage.Controller.QRPay.Tests
         public static T PostOnline<T>(string route, object input, string sign = null)
         {
             const string timestamp = "1765700000";
-            var answer = Post<OnlineSigntrueParam>(route, new OnlineSigntrueParam
+            return ReadOnline<T>(Post<OnlineSigntrueParam>(route, new OnlineSigntrueParam
             {
                 encryptData = new SM4Util().Encrypt_ECB(NewTownJsonHelper.Serialize(input)),
                 timestamp = timestamp,
                 sign = sign ?? SignatureHelper.GetSignatureInfo(input, timestamp)
-            });
+            }));
+        }
+
+        /// <summary>
+        /// 线上接口的出参：验签并解密
+        /// </summary>
+        public static T ReadOnline<T>(OnlineSigntrueParam answer)
+        {
             T output = NewTownJsonHelper.Convert<T>(new SM4Util().Decrypt_ECB(answer.encryptData), null);
             Assert.Equal(SignatureHelper.GetSignatureInfo(output, answer.timestamp), answer.sign);
             return output;
