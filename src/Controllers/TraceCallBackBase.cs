@@ -139,9 +139,6 @@ namespace MedicalManage.Controller.QRPay.Controllers
                         MBizNo = inParam.TradeNo,
                         Status = -1
                     };
-                    // The record is saved with Status -1 before the payment is written, so a later
-                    // callback sees it at the check above even after the guard entry is gone.
-                    hospital_XXXX.SaveOnlineBizInfoCityCare(sinParam);
                     NeuLogger.Info($"外部订单号{inParam.OutTradeNo},交易成功。");
 
                     var xinParam = new WeChatCityCarePayCallBackInput();
@@ -156,6 +153,10 @@ namespace MedicalManage.Controller.QRPay.Controllers
                     xinParam.response_content = inParam.response_content;
 
                     hospital_XXXX.WeChatCityCarePayCallBack(xinParam);
+                    // The record is saved only once the payment is written, so a later callback
+                    // sees it at the check above even after the guard entry is gone, and a failed
+                    // write leaves no record to stop a later callback from writing it.
+                    hospital_XXXX.SaveOnlineBizInfoCityCare(sinParam);
 
                     RunTimeCacheHelp.removeCache(sessionWechatCityCareKey + inParam.med_trans_id);
                     NeuLogger.Info("微信医保支付已执行完成，释放缓存 end:MOBILE_PAY_WECHATCITYCARE_KEY" + inParam.med_trans_id);

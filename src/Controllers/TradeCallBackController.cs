@@ -1,6 +1,7 @@
 using MedicalManage.Common.Log4Net;
 using MedicalManage.Controller.QRPay.Model;
 using MedicalManage.Interface.Query.Terminal.Common;
+using System;
 using System.Net;
 using System.Net.Http;
 using System.Threading;
@@ -44,18 +45,25 @@ namespace MedicalManage.Controller.QRPay.Controllers
                 this.SaveNotifyRecord(outTradeNo, tradeNo, EnumQRPay.Weixin);
 
                 // Order confirmation and the payment write run on a separate thread so the reply
-                // returns to the payment service at once; errors on that thread are not reported
-                // back to it.
+                // returns to the payment service at once; errors on that thread are logged, not
+                // reported back to it.
                 new Thread(() =>
                 {
-                    ProcessTradeNotifyInput mInput = new ProcessTradeNotifyInput
+                    try
                     {
-                        OutTradeNo = outTradeNo,
-                        TradeNo = tradeNo,
-                        Openid = openid
-                    };
+                        ProcessTradeNotifyInput mInput = new ProcessTradeNotifyInput
+                        {
+                            OutTradeNo = outTradeNo,
+                            TradeNo = tradeNo,
+                            Openid = openid
+                        };
 
-                    this.ProcessTradeNotify(mInput, EnumQRPay.Weixin);
+                        this.ProcessTradeNotify(mInput, EnumQRPay.Weixin);
+                    }
+                    catch (Exception ex)
+                    {
+                        NeuLogger.Info("微信支付回调处理异常:" + outTradeNo + "," + ex);
+                    }
 
                 }).Start();
             }
@@ -112,18 +120,25 @@ namespace MedicalManage.Controller.QRPay.Controllers
 
                 new Thread(() =>
                 {
-                    ProcessTradeNotifyInput mInput = new ProcessTradeNotifyInput
+                    try
                     {
-                        OutTradeNo = outTradeNo,
-                        hosp_out_trade_no = hosp_out_trade_no,
-                        TradeNo = tradeNo,
-                        med_trans_id = med_trans_id,
-                        cash_order_id = cash_order_id,
-                        response_content = response_content,
-                        Openid = openid
-                    };
+                        ProcessTradeNotifyInput mInput = new ProcessTradeNotifyInput
+                        {
+                            OutTradeNo = outTradeNo,
+                            hosp_out_trade_no = hosp_out_trade_no,
+                            TradeNo = tradeNo,
+                            med_trans_id = med_trans_id,
+                            cash_order_id = cash_order_id,
+                            response_content = response_content,
+                            Openid = openid
+                        };
 
-                    this.ProcessTradeNotifyCityCare(mInput, EnumQRPay.Weixin);
+                        this.ProcessTradeNotifyCityCare(mInput, EnumQRPay.Weixin);
+                    }
+                    catch (Exception ex)
+                    {
+                        NeuLogger.Info("微信医保回调处理异常:" + outTradeNo + "," + ex);
+                    }
 
                 }).Start();
             }

@@ -48,21 +48,22 @@ namespace MedicalManage.Controller.QRPay.Model
                 if (builder != null && builder.Length > 0)
                 {
                     string xmlstring = builder.ToString();
-                    // All spaces are removed, not only those between tags, so a value that
-                    // contains spaces reaches FromXml without them. Backslashes are dropped, and a
-                    // ">n<" left over from an escaped newline is joined back to "><".
-                    xmlstring = xmlstring.Replace("\n", "").Replace(" ", "").Replace("\t", "").Replace("\r", "").Replace("\\", "").Replace(">n<", "><");
+                    // Spaces are kept, so a value that contains them reaches FromXml unchanged.
+                    // Backslashes are dropped, and a ">n<" left over from an escaped newline is
+                    // joined back to "><".
+                    xmlstring = xmlstring.Replace("\n", "").Replace("\t", "").Replace("\r", "").Replace("\\", "").Replace(">n<", "><");
                     data.FromXml(xmlstring);
 
                 }
             }
             catch (Exception ex)
             {
-                // On a parse failure this response object is built and then discarded; the caller
-                // still gets the empty or partly filled data object and cannot see the error.
+                // On a parse failure this response is logged; the caller gets the empty data
+                // object and answers FAIL, as no order number is set.
                 WxPayData res = new WxPayData();
                 res.SetValue("return_code", "FAIL");
                 res.SetValue("return_msg", ex.Message);
+                NeuLogger.Info("回调数据解析失败:" + res.ToXml());
             }
 
 
@@ -100,7 +101,7 @@ namespace MedicalManage.Controller.QRPay.Model
                 if (builder != null && builder.Length > 0)
                 {
                     string xmlstring = builder.ToString();
-                    xmlstring = xmlstring.Replace("\n", "").Replace(" ", "").Replace("\t", "").Replace("\r", "").Replace("\\", "").Replace(">n<", "><");
+                    xmlstring = xmlstring.Replace("\n", "").Replace("\t", "").Replace("\r", "").Replace(">n<", "><");
                     // This overload parses the cleaned text with ToJson11 instead of FromXml, so
                     // it expects a different body format from the XML overload.
                     data.ToJson11(xmlstring);
@@ -111,6 +112,7 @@ namespace MedicalManage.Controller.QRPay.Model
                 WxPayData res = new WxPayData();
                 res.SetValue("return_code", "FAIL");
                 res.SetValue("return_msg", ex.Message);
+                NeuLogger.Info("回调数据解析失败:" + res.ToXml());
             }
 
 
@@ -144,9 +146,9 @@ namespace MedicalManage.Controller.QRPay.Model
                 if (builder != null && builder.Length > 0)
                 {
                     string xmlstring = builder.ToString();
-                    // The same cleanup runs on JSON input, so spaces inside JSON string values are
-                    // removed as well.
-                    xmlstring = xmlstring.Replace("\n", "").Replace(" ", "").Replace("\t", "").Replace("\r", "").Replace("\\", "").Replace(">n<", "><");
+                    // Spaces and backslashes are kept, so JSON string values and their escapes
+                    // reach ToJson11 unchanged.
+                    xmlstring = xmlstring.Replace("\n", "").Replace("\t", "").Replace("\r", "").Replace(">n<", "><");
                     data.ToJson11(xmlstring);
                 }
             }
@@ -155,6 +157,7 @@ namespace MedicalManage.Controller.QRPay.Model
                 WxPayData res = new WxPayData();
                 res.SetValue("return_code", "FAIL");
                 res.SetValue("return_msg", ex.Message);
+                NeuLogger.Info("回调数据解析失败:" + res.ToXml());
             }
 
 

@@ -44,6 +44,14 @@ namespace MedicalManage.Controller.QRPay.Tests
         }
 
         [Fact]
+        public void WeChatNotify_ThatCannotBeParsed_IsAnsweredFailAndTheErrorLogged()
+        {
+            NotifyWorkerRequest.Send("<xml><out_trade_no>P-1</out_trade_no>");
+            Assert.Contains("FAIL", NotifyWorkerRequest.Answer(new TradeCallBackController().WeChatTradeCallBack()));
+            Assert.Equal(1, Log.Count("回调数据解析失败:<xml><return_code><![CDATA[FAIL]]>"));
+        }
+
+        [Fact]
         public void CityCareNotify_RepeatedForAPaidOrder_WritesOnce()
         {
             var order = WeChatCityCareTests.NewPaidOrder();
