@@ -16,11 +16,11 @@ namespace MedicalManage.Controller.QRPay.Model
         /// <summary>
         ///  支付回调的时候获取支付结果等相关信息
         /// </summary>
-        public WxPayData GetNotifyData(HttpContext content, out string reqBody)
+        public WxPayData GetNotifyData(HttpContext context, out string reqBody)
         {
             // The request body is read in 1024-byte blocks and decoded with one Decoder, so a
             // multi-byte UTF-8 character split across two blocks is still decoded correctly.
-            Stream s = content.Request.InputStream;
+            Stream s = context.Request.InputStream;
             int count = 0;
             byte[] buffer = new byte[1024];
             // GetMaxCharCount(1024) sizes the buffer for the worst case of one block plus bytes
@@ -75,9 +75,9 @@ namespace MedicalManage.Controller.QRPay.Model
         /// <summary>
         ///  支付回调的时候获取支付结果等相关信息
         /// </summary>
-        public WxPayData GetNotifyData(HttpContext content)
+        public WxPayData GetNotifyData(HttpContext context)
         {
-            Stream s = content.Request.InputStream;
+            Stream s = context.Request.InputStream;
             int count = 0;
             byte[] buffer = new byte[1024];
             char[] chars = new char[Encoding.UTF8.GetMaxCharCount(1024)];
@@ -100,11 +100,11 @@ namespace MedicalManage.Controller.QRPay.Model
                 //转换数据格式并验证签名
                 if (builder != null && builder.Length > 0)
                 {
-                    string xmlstring = builder.ToString();
-                    xmlstring = xmlstring.Replace("\n", "").Replace("\t", "").Replace("\r", "").Replace(">n<", "><");
-                    // This overload parses the cleaned text with ToJson11 instead of FromXml, so
+                    string jsonString = builder.ToString();
+                    jsonString = jsonString.Replace("\n", "").Replace("\t", "").Replace("\r", "").Replace(">n<", "><");
+                    // This overload parses the cleaned text with FromJson instead of FromXml, so
                     // it expects a different body format from the XML overload.
-                    data.ToJson11(xmlstring);
+                    data.FromJson(jsonString);
                 }
             }
             catch (Exception ex)
@@ -122,9 +122,9 @@ namespace MedicalManage.Controller.QRPay.Model
         /// <summary>
         ///  支付回调的时候获取支付结果等相关信息
         /// </summary>
-        public WxPayData GetNotifyDataJson(HttpContext content)
+        public WxPayData GetNotifyDataJson(HttpContext context)
         {
-            Stream s = content.Request.InputStream;
+            Stream s = context.Request.InputStream;
             int count = 0;
             byte[] buffer = new byte[1024];
             char[] chars = new char[Encoding.UTF8.GetMaxCharCount(1024)];
@@ -145,11 +145,11 @@ namespace MedicalManage.Controller.QRPay.Model
                 //转换数据格式并验证签名
                 if (builder != null && builder.Length > 0)
                 {
-                    string xmlstring = builder.ToString();
+                    string jsonString = builder.ToString();
                     // Spaces and backslashes are kept, so JSON string values and their escapes
-                    // reach ToJson11 unchanged.
-                    xmlstring = xmlstring.Replace("\n", "").Replace("\t", "").Replace("\r", "").Replace(">n<", "><");
-                    data.ToJson11(xmlstring);
+                    // reach FromJson unchanged.
+                    jsonString = jsonString.Replace("\n", "").Replace("\t", "").Replace("\r", "").Replace(">n<", "><");
+                    data.FromJson(jsonString);
                 }
             }
             catch (Exception ex)

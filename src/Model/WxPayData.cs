@@ -68,7 +68,7 @@ namespace MedicalManage.Controller.QRPay.Model
         /// <summary>
         /// 读入 json 对象：每个字段为一个参数
         /// </summary>
-        public void ToJson11(string json)
+        public void FromJson(string json)
         {
             foreach (KeyValuePair<string, object> pair in NewTownJsonHelper.Convert<Dictionary<string, object>>(json, null))
             {
