@@ -93,7 +93,7 @@ namespace MedicalManage.Stubs
 
         private static void His(string action, object input)
         {
-            NeuLogger.Info("[HIS替身] " + action + ":" + NewTownJsonHelper.Serialize(input));
+            NeuLogger.Info("[HIS替身] " + action + ":" + NewtonJsonHelper.Serialize(input));
         }
 
         public QRFacePayPreStartOutput QrFacePayGetPreStartInfo(QRFacePayPreStartInput input)

@@ -73,11 +73,11 @@ namespace MedicalManage.Controller.QRPay.Controllers
                 return sigInput;
             }
             string decryptData = new SM4Util().Decrypt_ECB(input.encryptData);
-            QRPayPreCreatInputTemp inputTemp = NewTownJsonHelper.Convert<QRPayPreCreatInputTemp>(decryptData, null);
+            QRPayPreCreatInputTemp inputTemp = NewtonJsonHelper.Convert<QRPayPreCreatInputTemp>(decryptData, null);
             securityStr = SignatureHelper.GetSignatureInfo(inputTemp, input.timestamp);
             if (securityStr.Equals(input.sign))
             {
-                QRPayPreCreatInput qrpayInput = NewTownJsonHelper.Convert<QRPayPreCreatInput>(decryptData, null);
+                QRPayPreCreatInput qrpayInput = NewtonJsonHelper.Convert<QRPayPreCreatInput>(decryptData, null);
                 QRPayPreCreatOutput outPut = hospital_XXXX.OnlineQRPayPreCreat(qrpayInput);
                 sigInput = GetOnlineSigntrueParamOutput(outPut);
                 return sigInput;
@@ -242,7 +242,7 @@ namespace MedicalManage.Controller.QRPay.Controllers
             }
             NeuLogger.Info("WeChatCityCareOrderCreate input:" + SerializeHelper.Serialize(input));
             string decryptData = new SM4Util().Decrypt_ECB(input.encryptData);
-            WeChatCityCareOrderInput inputTemp = NewTownJsonHelper.Convert<WeChatCityCareOrderInput>(decryptData, null);
+            WeChatCityCareOrderInput inputTemp = NewtonJsonHelper.Convert<WeChatCityCareOrderInput>(decryptData, null);
             securityStr = SignatureHelper.GetSignatureInfo(inputTemp, input.timestamp);
             if (securityStr.Equals(input.sign))
             {

@@ -93,7 +93,7 @@ namespace MedicalManage.Controller.QRPay.Model
             s.Dispose();
             // Unlike the overload with an out parameter, this one logs the body as a
             // JSON-serialized string and does not return the raw text.
-            NeuLogger.Info("收到微信回调:" + NewTownJsonHelper.Serialize(builder.ToString()));
+            NeuLogger.Info("收到微信回调:" + NewtonJsonHelper.Serialize(builder.ToString()));
             WxPayData data = new WxPayData();
             try
             {
@@ -138,7 +138,7 @@ namespace MedicalManage.Controller.QRPay.Model
             s.Flush();
             s.Close();
             s.Dispose();
-            NeuLogger.Info("收到微信回调Json:" + NewTownJsonHelper.Serialize(builder.ToString()));
+            NeuLogger.Info("收到微信回调Json:" + NewtonJsonHelper.Serialize(builder.ToString()));
             WxPayData data = new WxPayData();
             try
             {

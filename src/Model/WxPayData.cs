@@ -70,7 +70,7 @@ namespace MedicalManage.Controller.QRPay.Model
         /// </summary>
         public void FromJson(string json)
         {
-            foreach (KeyValuePair<string, object> pair in NewTownJsonHelper.Convert<Dictionary<string, object>>(json, null))
+            foreach (KeyValuePair<string, object> pair in NewtonJsonHelper.Convert<Dictionary<string, object>>(json, null))
             {
                 SetValue(pair.Key, pair.Value);
             }

@@ -70,7 +70,7 @@ namespace MedicalManage.Controller.QRPay.Tests
             const string timestamp = "1765700000";
             return ReadOnline<T>(Post<OnlineSigntrueParam>(route, new OnlineSigntrueParam
             {
-                encryptData = new SM4Util().Encrypt_ECB(NewTownJsonHelper.Serialize(input)),
+                encryptData = new SM4Util().Encrypt_ECB(NewtonJsonHelper.Serialize(input)),
                 timestamp = timestamp,
                 sign = sign ?? SignatureHelper.GetSignatureInfo(input, timestamp)
             }));
@@ -81,7 +81,7 @@ namespace MedicalManage.Controller.QRPay.Tests
         /// </summary>
         public static T ReadOnline<T>(OnlineSigntrueParam answer)
         {
-            T output = NewTownJsonHelper.Convert<T>(new SM4Util().Decrypt_ECB(answer.encryptData), null);
+            T output = NewtonJsonHelper.Convert<T>(new SM4Util().Decrypt_ECB(answer.encryptData), null);
             Assert.Equal(SignatureHelper.GetSignatureInfo(output, answer.timestamp), answer.sign);
             return output;
         }

@@ -36,7 +36,7 @@ namespace MedicalManage.Controller.Base.Controllers
             string timestamp = DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString(CultureInfo.InvariantCulture);
             return new OnlineSigntrueParam
             {
-                encryptData = new SM4Util().Encrypt_ECB(NewTownJsonHelper.Serialize(output)),
+                encryptData = new SM4Util().Encrypt_ECB(NewtonJsonHelper.Serialize(output)),
                 timestamp = timestamp,
                 sign = SignatureHelper.GetSignatureInfo(output, timestamp)
             };

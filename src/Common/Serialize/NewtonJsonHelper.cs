@@ -5,7 +5,7 @@ namespace MedicalManage.Common.Serialize
     /// <summary>
     /// JSON 序列化帮助类（Newtonsoft.Json）
     /// </summary>
-    public static class NewTownJsonHelper
+    public static class NewtonJsonHelper
     {
         /// <summary>
         /// JSON 字符串转换为对象
@@ -34,7 +34,7 @@ namespace MedicalManage.Common.Serialize
         /// </summary>
         public static string Serialize(object value)
         {
-            return NewTownJsonHelper.Serialize(value);
+            return NewtonJsonHelper.Serialize(value);
         }
     }
 }
