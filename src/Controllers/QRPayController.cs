@@ -63,14 +63,12 @@ namespace MedicalManage.Controller.QRPay.Controllers
         [ActionName("online-qrpay-precreat-request")]
         public OnlineSigntrueParam OnlineQRPayPreCreatRequest(OnlineSigntrueParam input)
         {
-            OnlineSigntrueParam sigInput = new OnlineSigntrueParam();
             QRPayPreCreatOutput output = new QRPayPreCreatOutput();
             string securityStr = string.Empty;
             if (!ModelState.IsValid)
             {
                 output.Message = ValidationHelper.GetModelValidationErrMsg(ModelState);
-                sigInput = GetOnlineSigntrueParamOutput<ResultBase>(output);
-                return sigInput;
+                return GetOnlineSigntrueParamOutput<ResultBase>(output);
             }
             string decryptData = new SM4Util().Decrypt_ECB(input.encryptData);
             QRPayPreCreatInputTemp inputTemp = NewtonJsonHelper.Convert<QRPayPreCreatInputTemp>(decryptData, null);
@@ -78,16 +76,13 @@ namespace MedicalManage.Controller.QRPay.Controllers
             if (securityStr.Equals(input.sign))
             {
                 QRPayPreCreatInput qrpayInput = NewtonJsonHelper.Convert<QRPayPreCreatInput>(decryptData, null);
-                QRPayPreCreatOutput outPut = hospital_XXXX.OnlineQRPayPreCreat(qrpayInput);
-                sigInput = GetOnlineSigntrueParamOutput(outPut);
-                return sigInput;
+                return GetOnlineSigntrueParamOutput(hospital_XXXX.OnlineQRPayPreCreat(qrpayInput));
             }
             else
             {
                 output.Message = "验签未成功！";
             }
-            sigInput = GetOnlineSigntrueParamOutput<ResultBase>(output);
-            return sigInput;
+            return GetOnlineSigntrueParamOutput<ResultBase>(output);
         }
 
         /// <summary>
@@ -223,7 +218,7 @@ namespace MedicalManage.Controller.QRPay.Controllers
         }
 
         /// <summary>
-        /// 微信城市互助下单
+        /// 微信医保下单
         /// </summary>
         /// <param name="input"></param>
         /// <returns></returns>
@@ -231,14 +226,12 @@ namespace MedicalManage.Controller.QRPay.Controllers
         [ActionName("wechat-citycare-order-create-request")]
         public OnlineSigntrueParam WeChatCityCareOrderCreate(OnlineSigntrueParam input)
         {
-            OnlineSigntrueParam sigInput = new OnlineSigntrueParam();
             WeChatCityCareOrderOutput output = new WeChatCityCareOrderOutput();
             string securityStr = string.Empty;
             if (!ModelState.IsValid)
             {
                 output.Message = ValidationHelper.GetModelValidationErrMsg(ModelState);
-                sigInput = GetOnlineSigntrueParamOutput<ResultBase>(output);
-                return sigInput;
+                return GetOnlineSigntrueParamOutput<ResultBase>(output);
             }
             NeuLogger.Info("WeChatCityCareOrderCreate input:" + SerializeHelper.Serialize(input));
             string decryptData = new SM4Util().Decrypt_ECB(input.encryptData);
@@ -246,26 +239,23 @@ namespace MedicalManage.Controller.QRPay.Controllers
             securityStr = SignatureHelper.GetSignatureInfo(inputTemp, input.timestamp);
             if (securityStr.Equals(input.sign))
             {
-                WeChatCityCareOrderOutput outPut = hospital_XXXX.WeChatCityCareOrderCreate(inputTemp);
-                sigInput = GetOnlineSigntrueParamOutput(outPut);
-                return sigInput;
+                return GetOnlineSigntrueParamOutput(hospital_XXXX.WeChatCityCareOrderCreate(inputTemp));
             }
             else
             {
                 output.Message = "验签未成功！";
             }
-            sigInput = GetOnlineSigntrueParamOutput<ResultBase>(output);
-            return sigInput;
+            return GetOnlineSigntrueParamOutput<ResultBase>(output);
         }
 
         /// <summary>
-        /// 微信城市互助订单查询
+        /// 微信医保订单查询
         /// </summary>
         /// <param name="input"></param>
         /// <returns></returns>
         [HttpPost]
         [ActionName("wechat-citycare-order-query-request")]
-        public WeChatCityCareQueryOrderOutput WeChatCityCareQeuryOrder(WeChatCityCareQueryOrderInput input)
+        public WeChatCityCareQueryOrderOutput WeChatCityCareQueryOrder(WeChatCityCareQueryOrderInput input)
         {
             WeChatCityCareQueryOrderOutput output = new WeChatCityCareQueryOrderOutput();
             if (!ModelState.IsValid)
@@ -278,7 +268,7 @@ namespace MedicalManage.Controller.QRPay.Controllers
         }
 
         /// <summary>
-        /// 微信城市互助订单退款--增加自费
+        /// 微信医保订单退款--增加自费
         /// </summary>
         /// <param name="input"></param>
         /// <returns></returns>
@@ -297,7 +287,7 @@ namespace MedicalManage.Controller.QRPay.Controllers
         }
 
         /// <summary>
-        /// 微信城市互助订单退款--增加自费和医保
+        /// 微信医保订单退款--增加自费和医保
         /// </summary>
         /// <param name="input"></param>
         /// <returns></returns>
@@ -316,7 +306,7 @@ namespace MedicalManage.Controller.QRPay.Controllers
         }
 
         /// <summary>
-        /// 微信城市互助订单退款--增加自费和医保 供临时方案使用
+        /// 微信医保订单退款--增加自费和医保 供临时方案使用
         /// </summary>
         /// <param name="input"></param>
         /// <returns></returns>
@@ -335,7 +325,7 @@ namespace MedicalManage.Controller.QRPay.Controllers
         }
 
         /// <summary>
-        /// 微信城市互助订单退款--重置后退款2208
+        /// 微信医保订单退款--重置后退款2208
         /// </summary>
         /// <param name="input"></param>
         /// <returns></returns>
@@ -360,7 +350,7 @@ namespace MedicalManage.Controller.QRPay.Controllers
         /// <returns></returns>
         [HttpPost]
         [ActionName("wechat-citycare-query-order-status")]
-        public WeChatCityCareQueryOrderOutput WechatCityCareQueryOrderStuatu(WeChatCityCareQueryOrderInput input)
+        public WeChatCityCareQueryOrderOutput WeChatCityCareQueryOrderStatus(WeChatCityCareQueryOrderInput input)
         {
             WeChatCityCareQueryOrderOutput output = new WeChatCityCareQueryOrderOutput();
             if (!ModelState.IsValid)
