@@ -23,20 +23,20 @@ namespace MedicalManage.Controller.QRPay.Controllers
         public HttpResponseMessage WeChatTradeCallBack()
         {
             HttpContext context = HttpContext.Current;
-            Model.ResultNotify resultNotify = new Model.ResultNotify();
+            ResultNotify resultNotify = new ResultNotify();
             string reqBody = string.Empty;
             //回调验证签名参数类型 WxPayData
             WxPayData productData = resultNotify.GetNotifyData(context, out reqBody);
             NeuLogger.Info("收到微信支付回调:" + reqBody);
 
-            Model.WxPayData notifyResult = null;
+            WxPayData notifyResult = null;
 
             //notifyResult 是支付后返回的结果 
-            var notifyReuslt = resultNotify.ProcessNotifyWx(productData, out notifyResult);
+            var notifySuccess = resultNotify.ProcessNotifyWx(productData, out notifyResult);
 
             // Only a notice marked successful is logged and processed; either way the reply below
             // is sent.
-            if (notifyReuslt)
+            if (notifySuccess)
             {
                 string outTradeNo = productData.GetValue("out_trade_no").ToString();
                 string tradeNo = productData.GetValue("transaction_id").ToString();
@@ -88,19 +88,19 @@ namespace MedicalManage.Controller.QRPay.Controllers
         public HttpResponseMessage WeChatCityCareTradeCallBack()
         {
             HttpContext context = HttpContext.Current;
-            Model.ResultWxCityCareNotify resultNotify = new Model.ResultWxCityCareNotify();
+            ResultWxCityCareNotify resultNotify = new ResultWxCityCareNotify();
             string reqBody = string.Empty;
 
-            Model.WxPayData productData = resultNotify.GetNotifyData(context, out reqBody);
+            WxPayData productData = resultNotify.GetNotifyData(context, out reqBody);
 
             NeuLogger.Info("收到微信医保回调:" + reqBody);
 
-            Model.WxPayData notifyResult = null;
+            WxPayData notifyResult = null;
 
             //notifyResult 是支付后返回的结果 
-            var notifyReuslt = resultNotify.ProcessNotify(productData, out notifyResult);
+            var notifySuccess = resultNotify.ProcessNotify(productData, out notifyResult);
 
-            if (notifyReuslt)
+            if (notifySuccess)
             {
                 // Both the outer order number and hosp_out_trade_no are read from
                 // hosp_out_trade_no, and the trade number is med_trans_id.
@@ -154,7 +154,6 @@ namespace MedicalManage.Controller.QRPay.Controllers
             return result;
         }
 
-        //TaskOnlineCCBOrderPay
         /// <summary>
         /// 建行支付，后台主动触发
         /// </summary>
