@@ -18,13 +18,13 @@ namespace MedicalManage.Controller.QRPay.Controllers
     public class TraceCallBackBase : BaseController
     {
 
-        private const string sessionWechatKey = "MOBILE_PAY_WECHAT_KEY";//Session中医院标识
+        private const string wechatCacheKey = "MOBILE_PAY_WECHAT_KEY";//微信支付回调防重缓存键前缀
 
-        private const string sessionWechatValue = "MOBILE_PAY_WECHAT_KEY_VALUE";//Session中医院标识
+        private const string wechatCacheValue = "MOBILE_PAY_WECHAT_KEY_VALUE";//微信支付回调防重缓存值
 
-        private const string sessionWechatCityCareKey = "MOBILE_PAY_WECHATCITYCARE_KEY";//微信医保Session中医院标识
+        private const string wechatCityCareCacheKey = "MOBILE_PAY_WECHATCITYCARE_KEY";//微信医保回调防重缓存键前缀
 
-        private const string sessionWechatCityCareValue = "MOBILE_PAY_WECHATCITYCARE_KEY_VALUE";//微信医保Session中医院标识
+        private const string wechatCityCareCacheValue = "MOBILE_PAY_WECHATCITYCARE_KEY_VALUE";//微信医保回调防重缓存值
 
         /// <summary>
         /// Holds one lock object per cache key so the check and insert of the guard entry happen as
@@ -40,12 +40,12 @@ namespace MedicalManage.Controller.QRPay.Controllers
         {
             // The guard entry is looked up and inserted by OutTradeNo; this handler never removes
             // it, so it stops a repeat for the same OutTradeNo until it expires.
-            object obj = RunTimeCacheHelp.getCache(sessionWechatKey + inParam.OutTradeNo);
+            object obj = RunTimeCacheHelp.getCache(wechatCacheKey + inParam.OutTradeNo);
 
             if (obj == null)
             {
-                NeuLogger.Info("执行微信医保 开启缓存 start：MOBILE_PAY_WECHAT_KEY" + inParam.OutTradeNo);
-                RunTimeCacheHelp.insertCache(sessionWechatKey + inParam.OutTradeNo, sessionWechatValue);
+                NeuLogger.Info("执行微信医保 开启缓存 start：" + wechatCacheKey + inParam.OutTradeNo);
+                RunTimeCacheHelp.insertCache(wechatCacheKey + inParam.OutTradeNo, wechatCacheValue);
 
                 QRPayQueryInput input = new QRPayQueryInput
                 {
@@ -60,21 +60,21 @@ namespace MedicalManage.Controller.QRPay.Controllers
                 {
                     NeuLogger.Info(string.Format("外部订单号{0},交易成功。", inParam.OutTradeNo));
 
-                    OnlineQrCodePayCallBackInput xinParam = new OnlineQrCodePayCallBackInput();
-                    xinParam.OutTradeNo = inParam.OutTradeNo;
+                    OnlineQrCodePayCallBackInput callBackInput = new OnlineQrCodePayCallBackInput();
+                    callBackInput.OutTradeNo = inParam.OutTradeNo;
                     // PayType is set to Weixin here whatever payType was passed in.
-                    xinParam.PayType = EnumQRPay.Weixin;
-                    xinParam.TradeNo = queryOutput.TradeNo;
-                    xinParam.BuyerPayment = queryOutput.PaymentAmount;
-                    xinParam.Openid = inParam.Openid;
+                    callBackInput.PayType = EnumQRPay.Weixin;
+                    callBackInput.TradeNo = queryOutput.TradeNo;
+                    callBackInput.BuyerPayment = queryOutput.PaymentAmount;
+                    callBackInput.Openid = inParam.Openid;
 
                     //支付成功，则写入缴费
-                    this.hospital_XXXX.OnlineQrCodePayCallBack(xinParam);
+                    this.hospital_XXXX.OnlineQrCodePayCallBack(callBackInput);
                 }
             }
             else
             {
-                NeuLogger.Info("执行微信回调结果,未执行完成 doing:MOBILE_PAY_WECHAT_KEY" + inParam.OutTradeNo);
+                NeuLogger.Info("执行微信回调结果,未执行完成 doing:" + wechatCacheKey + inParam.OutTradeNo);
             }
         }
 
@@ -83,7 +83,7 @@ namespace MedicalManage.Controller.QRPay.Controllers
         /// </summary>
         protected void ProcessTradeNotifyCityCare(ProcessTradeNotifyInput inParam, EnumQRPay payType)
         {
-            var cacheKey = sessionWechatCityCareKey + inParam.med_trans_id;
+            var cacheKey = wechatCityCareCacheKey + inParam.med_trans_id;
 
             // 获取锁（如果没有就用字典补充）
             var lockObj = CacheLocks.GetOrAdd(cacheKey, _ => new object());
@@ -101,7 +101,7 @@ namespace MedicalManage.Controller.QRPay.Controllers
 
                 // The guard entry is inserted inside the lock, so a second callback for the same
                 // med_trans_id logs and returns until the finally removes the entry.
-                RunTimeCacheHelp.insertCache(cacheKey, sessionWechatCityCareValue);
+                RunTimeCacheHelp.insertCache(cacheKey, wechatCityCareCacheValue);
             }
 
             try
@@ -119,21 +119,21 @@ namespace MedicalManage.Controller.QRPay.Controllers
                 // other value records nothing and only releases the guard.
                 if (queryOutput.Result == "0")
                 {
-                    var pinParam = new QueryOnlineBizInfoCityCareInput
+                    var bizQueryInput = new QueryOnlineBizInfoCityCareInput
                     {
                         BizNo = inParam.OutTradeNo,
                         MBizNo = inParam.TradeNo
                     };
-                    var pqueryOutput = hospital_XXXX.QueryOnlineBizInfoCityCare(pinParam);
+                    var bizQueryOutput = hospital_XXXX.QueryOnlineBizInfoCityCare(bizQueryInput);
                     // A business record that already exists means an earlier callback finished
                     // this order, so the payment is not written again.
-                    if (pqueryOutput.Result == "0")
+                    if (bizQueryOutput.Result == "0")
                     {
-                        RunTimeCacheHelp.removeCache(sessionWechatCityCareKey + inParam.med_trans_id);
-                        NeuLogger.Info("微信医保支付业务已执行过，释放缓存 end:MOBILE_PAY_WECHATCITYCARE_KEY" + inParam.med_trans_id);
+                        RunTimeCacheHelp.removeCache(cacheKey);
+                        NeuLogger.Info("微信医保支付业务已执行过，释放缓存 end:" + cacheKey);
                         return;
                     }
-                    var sinParam = new SaveBizInfoCityCareInput
+                    var bizSaveInput = new SaveBizInfoCityCareInput
                     {
                         BizNo = inParam.OutTradeNo,
                         MBizNo = inParam.TradeNo,
@@ -141,36 +141,36 @@ namespace MedicalManage.Controller.QRPay.Controllers
                     };
                     NeuLogger.Info($"外部订单号{inParam.OutTradeNo},交易成功。");
 
-                    var xinParam = new WeChatCityCarePayCallBackInput();
-                    xinParam.BuyerPayment = queryOutput.total_fee;
-                    xinParam.Openid = inParam.Openid;
-                    xinParam.PayType = payType;
-                    xinParam.OutTradeNo = inParam.OutTradeNo;
-                    xinParam.TradeNo = inParam.TradeNo;
-                    xinParam.med_trans_id = inParam.med_trans_id;
-                    xinParam.cash_order_id = inParam.cash_order_id;
-                    xinParam.hosp_out_trade_no = inParam.hosp_out_trade_no;
-                    xinParam.response_content = inParam.response_content;
+                    var callBackInput = new WeChatCityCarePayCallBackInput();
+                    callBackInput.BuyerPayment = queryOutput.total_fee;
+                    callBackInput.Openid = inParam.Openid;
+                    callBackInput.PayType = payType;
+                    callBackInput.OutTradeNo = inParam.OutTradeNo;
+                    callBackInput.TradeNo = inParam.TradeNo;
+                    callBackInput.med_trans_id = inParam.med_trans_id;
+                    callBackInput.cash_order_id = inParam.cash_order_id;
+                    callBackInput.hosp_out_trade_no = inParam.hosp_out_trade_no;
+                    callBackInput.response_content = inParam.response_content;
 
-                    hospital_XXXX.WeChatCityCarePayCallBack(xinParam);
+                    hospital_XXXX.WeChatCityCarePayCallBack(callBackInput);
                     // The record is saved only once the payment is written, so a later callback
                     // sees it at the check above even after the guard entry is gone, and a failed
                     // write leaves no record to stop a later callback from writing it.
-                    hospital_XXXX.SaveOnlineBizInfoCityCare(sinParam);
+                    hospital_XXXX.SaveOnlineBizInfoCityCare(bizSaveInput);
 
-                    RunTimeCacheHelp.removeCache(sessionWechatCityCareKey + inParam.med_trans_id);
-                    NeuLogger.Info("微信医保支付已执行完成，释放缓存 end:MOBILE_PAY_WECHATCITYCARE_KEY" + inParam.med_trans_id);
+                    RunTimeCacheHelp.removeCache(cacheKey);
+                    NeuLogger.Info("微信医保支付已执行完成，释放缓存 end:" + cacheKey);
                 }
                 else
                 {
-                    RunTimeCacheHelp.removeCache(sessionWechatCityCareKey + inParam.med_trans_id);
-                    NeuLogger.Info("微信医保支付未成功，释放缓存 end:MOBILE_PAY_WECHATCITYCARE_KEY" + inParam.med_trans_id);
+                    RunTimeCacheHelp.removeCache(cacheKey);
+                    NeuLogger.Info("微信医保支付未成功，释放缓存 end:" + cacheKey);
                 }
 
             }
             finally
             {
-                // ✅ 回调结束后清理缓存
+                // 回调结束后清理缓存
                 RunTimeCacheHelp.removeCache(cacheKey);
                 // Removing the lock object here lets a thread arriving later create a new one, so
                 // only the cache entry separates it from a thread still working.
